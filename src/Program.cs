@@ -70,16 +70,16 @@ namespace 焼き弁タイマー {
 			form.TopMost = ((CheckBox)sender).Checked;
 		}
 		private static void timer1_Tick(Object sender, EventArgs e) {
-			TimeSpan elapsed = timeSpan - (DateTime.Now - dateTime);
+			TimeSpan remaining = timeSpan - (DateTime.Now - dateTime);
 			// A partial second counts as a whole one, so 4.3 s left shows 00:00:05 and zero
 			// appears only when time is really up.
-			if (elapsed.Milliseconds > 0) elapsed += new TimeSpan(0, 0, 1);
+			if (remaining.Milliseconds > 0) remaining += new TimeSpan(0, 0, 1);
 			// In the last ten seconds the timer ticks every 100 ms so the end is caught within a
 			// tenth of a second.
-			if (elapsed <= new TimeSpan(0, 0, 10)) timer1.Interval = 100;
+			if (remaining <= new TimeSpan(0, 0, 10)) timer1.Interval = 100;
 			// Keeps hh:mm:ss and drops the fraction from TimeSpan's text.
-			label1.Text = elapsed.ToString().Substring(0, 8);
-			if (elapsed <= new TimeSpan(0)) end();
+			label1.Text = remaining.ToString().Substring(0, 8);
+			if (remaining <= new TimeSpan(0)) end();
 		}
 		private static void Form1_Load(object sender, EventArgs e) {
 			if (argv.Length >= 2) {
