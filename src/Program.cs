@@ -19,7 +19,7 @@ namespace 焼き弁タイマー {
 		private static SoundPlayer pi = null;
 		private static SoundPlayer alarm1 = null;
 
-		private static TimeSpan timeSpan = new TimeSpan(0);
+		private static TimeSpan timeSpan = TimeSpan.Zero;
 		private static DateTime dateTime = DateTime.Now;
 		private static string[] argv;
 
@@ -54,7 +54,7 @@ namespace 焼き弁タイマー {
 			update();
 		}
 		private static void buttonReset_Click(Object sender, EventArgs e) {
-			timeSpan = new TimeSpan(0);
+			timeSpan = TimeSpan.Zero;
 			timer1.Stop();
 			update();
 		}
@@ -79,7 +79,7 @@ namespace 焼き弁タイマー {
 			if (remaining <= new TimeSpan(0, 0, 10)) timer1.Interval = 100;
 			// Keeps hh:mm:ss and drops the fraction from TimeSpan's text.
 			label1.Text = remaining.ToString().Substring(0, 8);
-			if (remaining <= new TimeSpan(0)) end();
+			if (remaining <= TimeSpan.Zero) end();
 		}
 		private static void Form1_Load(object sender, EventArgs e) {
 			if (argv.Length >= 2) {
