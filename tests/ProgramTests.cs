@@ -34,6 +34,9 @@ namespace 焼き弁タイマー {
 			typeof(Program).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
 		}
 		private static void click(string name) {
+			// Mono plays each beep on a thread of its own, and two at once on one SoundPlayer can
+			// crash the process, so clicks come no faster than a user's, after the last beep ends.
+			System.Threading.Thread.Sleep(100);
 			get<Button>(name).PerformClick();
 		}
 		private static void waitFor(Func<bool> done) {
